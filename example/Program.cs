@@ -20,14 +20,11 @@ public static class MarketScene
         manager.restartButton = new GameObject("RestartButton").AddComponent<Button>();
         manager.marketDatabase = new List<CubeEventData>
         {
-            Cube(3, "Дивиденды Сбербанка", MarketAction.Profit, 4000),
-            Cube(6, "Обвал рынка", MarketAction.Loss, 9000),
-            Cube(9, "Удачное IPO", MarketAction.Profit, 8000),
-            Cube(12, "Штраф регулятора", MarketAction.Loss, 5000),
-            Cube(15, "Рост акций Газпрома", MarketAction.Profit, 6000),
-            Cube(20, "Дефолт эмитента", MarketAction.Loss, 12000),
-            Cube(24, "Бычий рынок", MarketAction.Profit, 10000),
-            Cube(29, "Паника на бирже", MarketAction.Loss, 7000),
+            Cube(4, "Дивиденды", MarketAction.Profit, 5000),
+            Cube(9, "Обвал рынка", MarketAction.Loss, 9000),
+            Cube(15, "Удачное IPO", MarketAction.Profit, 8000),
+            Cube(22, "Дефолт", MarketAction.Loss, 12000),
+            Cube(28, "Бычий рынок", MarketAction.Profit, 10000),
             Cube(36, "Финиш", MarketAction.GameOver, 0),
         };
 
@@ -56,7 +53,7 @@ public static class Program
     {
         Engine.RegisterScene(0, () => MarketScene.Build());
         SceneManager.LoadScene(0);
-        Console.WriteLine("Space: бросить кубики, R: заново, O: крипто-биржа, Q: выход");
+        Console.WriteLine("Space, R: restart, O: exchange, Q: quit");
         var clock = Stopwatch.StartNew();
         string shown = null;
         while (true)

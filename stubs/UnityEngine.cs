@@ -1,5 +1,5 @@
 // A plain stand-in for the Unity engine, so that the game's scripts build and run without Unity.
-// It is not Unity's code: it holds only the members that the scripts and the example call.
+// It is not Unity's code: it holds only what the scripts, the example and the tests use.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -198,7 +198,7 @@ namespace UnityEngine
         public static Color white => new Color(1, 1, 1);
     }
 
-#pragma warning disable CS0660, CS0661 // == and != compare the fields, as the struct's own Equals does
+#pragma warning disable CS0660, CS0661 // Equals stays the struct's own
     public struct Vector3
     {
         public float x, y, z;
