@@ -53,7 +53,7 @@ public static class Program
     {
         Engine.RegisterScene(0, () => MarketScene.Build());
         SceneManager.LoadScene(0);
-        Console.WriteLine("Space, R: restart, O: exchange, Q: quit");
+        Console.WriteLine("Space: throw, R: restart, O: exchange, Q: quit");
         var clock = Stopwatch.StartNew();
         string shown = null;
         while (true)
