@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
+using UnityEngine.SceneManagement;
 
 public enum MarketAction { None, Profit, Loss, GameOver }
 
@@ -53,7 +54,7 @@ public class GameManager : MonoBehaviour
     public void RestartGame()
     {
         // ╨Я╨╡╤А╨╡╨╖╨░╨│╤А╤Г╨╢╨░╨╡╨╝ ╤В╨╡╨║╤Г╤Й╤Г╤О ╤Б╤Ж╨╡╨╜╤Г, ╤З╤В╨╛╨▒╤Л ╨▓╤Б╨╡ DontDestroyOnLoad ╨╕ ╤Б╤В╨░╤В╤Г╤Б╤Л ╤Б╨▒╤А╨╛╤Б╨╕╨╗╨╕╤Б╤М
-        UnityEngine.SceneManagement.SceneManager.LoadScene(UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+        SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
     }
 
     public void UpdateBalanceUI(float currentBalance)
